@@ -87,6 +87,10 @@ namespace Agilent.CalTest.ModuleCommon
         /// </summary>
         protected override object GetService(Type service)
         {
+            // Components itself asks for the filter service.
+            if (service == typeof(ContainerFilterService))
+                return base.GetService(service);
+
             foreach (IComponent component in Components)
             {
                 if (service.IsInstanceOfType(component))

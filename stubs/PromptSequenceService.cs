@@ -24,12 +24,12 @@ namespace Executive
 
         public void CheckOnFail(object module)
         {
-            mOutput.WriteLine("{0} is failing.", module);
+            mOutput.WriteLine("{0} is failing.", module.GetType().Name);
         }
 
         public void CheckOnError(object module, Exception error)
         {
-            mOutput.WriteLine("{0} has an error: {1}", module, error.Message);
+            mOutput.WriteLine("{0} has an error: {1}", module.GetType().Name, error.Message);
         }
 
         /// <summary>
@@ -50,11 +50,9 @@ namespace Executive
                 mOutput.Write("? ");
 
                 string answer = mInput.ReadLine();
+                mOutput.WriteLine();
                 if (answer == null)
-                {
-                    mOutput.WriteLine();
                     return 1;
-                }
 
                 int chosen;
                 if (Int32.TryParse(answer.Trim(), out chosen) && chosen >= 1 && chosen <= buttons.Length && !String.IsNullOrEmpty(buttons[chosen - 1]))

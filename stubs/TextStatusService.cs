@@ -20,16 +20,16 @@ namespace Executive
 
         public void UpdateCalTestStatus(object module, CalTestStatusEnum status)
         {
-            mOutput.WriteLine("{0}: {1}", module, status);
+            mOutput.WriteLine("{0}: {1}", module.GetType().Name, status);
         }
 
         public void UpdateConditionStatus(object module, Dictionary<string, ConditionStruct> conditions, double datum, string units, double upper, double lower, CalTestStatusEnum status)
         {
             List<string> texts = new List<string>();
             foreach (KeyValuePair<string, ConditionStruct> condition in conditions)
-                texts.Add(String.Format("{0}={1}{2}", condition.Key, condition.Value.Value, condition.Value.Units));
+                texts.Add(String.Format("{0}={1} {2}", condition.Key, condition.Value.Value, condition.Value.Units).Trim());
 
-            mOutput.WriteLine("  {0}: {1} {2} [{3}, {4}] {5}", String.Join(" ", texts), datum, units, lower, upper, status);
+            mOutput.WriteLine("  {0}: {1:g6} {2} [{3:g6}, {4:g6}] {5}", String.Join(" ", texts), datum, units, lower, upper, status == CalTestStatusEnum.PASS ? "PASS" : "FAIL");
         }
     }
 }
