@@ -523,10 +523,8 @@ namespace Agilent.CalTest.Common.BaseTypes
         {
             try
             {
-                // A lookup that returns null still counts as success here, so callers may get a
-                // null dutInfo with a true result.
                 dutInfo = (IDUTInfoService)GetService(typeof(IDUTInfoService));
-                return true;
+                return dutInfo != null;
             }
             catch
             {

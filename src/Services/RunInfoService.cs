@@ -167,11 +167,11 @@ namespace Agilent.CalTest.Common.Services
 
                 // The current path relative to the old root is kept and moved under the new root.
                 // The + 1 skips the separator after the old root.
-                if (this.mCurrentFieldPath != this.mRootFieldPath)
+                if (this.CurrentFieldPath != this.RootFieldPath)
                 {
                     // Get the field path excluding the root to retain relative path setting
                     // i.e. shift current field path to the right by the amount of our old root, and adjust for the "/" in current field path
-                    currentFieldName = this.mCurrentFieldPath.Remove(0, this.mRootFieldPath.Length + 1);
+                    currentFieldName = this.CurrentFieldPath.Remove(0, this.RootFieldPath.Length + 1);
                 }
                 // A relative root is anchored at the locator root.
                 this.mRootFieldPath = LocatorManipulator.IsRelativeLocator(value) ? 
