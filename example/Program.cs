@@ -194,15 +194,14 @@ namespace Example
 
             for (int i = 0; i < Frequencies_MHz.Length; i++)
             {
+                if (AbortRequested)
+                    return PrimaryOutcome.SequenceAbort;
+
                 double level_dBm = level.MakeMeas(Frequencies_MHz[i]);
                 flatnessCal[i] = -level_dBm;
 
                 UpdateFrequencyIndexedResult("FlatnessCal", Frequencies_MHz[i], level_dBm, "dBm", LevelLimit_dB, -LevelLimit_dB);
                 UpdateStatus(MiscUtils.CheckLimits(level_dBm, -LevelLimit_dB, LevelLimit_dB));
-
-                if (AbortRequested)
-                    return PrimaryOutcome.SequenceAbort;
-
                 LoggingUtils.WriteTextBasedOnVerbosity(LogVerbosityEnum.Minimal, String.Format("{0} MHz: {1:f3} dBm", Frequencies_MHz[i], level_dBm));
                 IncrementProgress();
             }

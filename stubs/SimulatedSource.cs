@@ -1,8 +1,7 @@
 // Stand-in for the adjustable source under calibration (a device, not available here): a simulated
 // ISourceAdjustment in Agilent.CalTest.MeasurementDrivers. Latches are kept by name, each ABUS node reads
 // a linear response of one latch that the caller sets, SCPI commands are stored and queries answered
-// from them, and the DUT's cal arrays are kept by name,
-// with a persistent copy that is put in use when applied.
+// from them, and the DUT's cal arrays are kept by name, with a persistent copy put in use when applied.
 using System;
 using System.Collections.Generic;
 using Agilent.Etms.MeasurementDrivers.Interfaces;
