@@ -78,7 +78,7 @@ namespace Agilent.Apa.MfgTools.MfgUtils
 
         public static void sleep(int time_ms)
         {
-            Thread.Sleep(Math.Max(0, time_ms));
+            Thread.Sleep(time_ms);
         }
 
         /// <summary>
