@@ -101,6 +101,7 @@ namespace Tests
             Assert.Equal(-2.5, level.MakeMeas(2000, 0.5));
             Assert.Equal(-2, level.MeasValue);
             Assert.Equal(2000, mSensor.Frequency_MHz);
+            Assert.Equal(-1, new PowerMeterMeas { PowerMeter = mSensor }.MakeMeas(1000));
         }
 
         [Theory]

@@ -177,6 +177,30 @@ namespace Tests
 
             Assert.Equal(new List<double> { first, 2, 3 }, module.Cal);
         }
+
+        [Fact]
+        public void ASecondRunOfTheSameModuleStartsFromTheArraysTheFirstLeft()
+        {
+            Harness module = new Harness("");
+            TestOperation op = new TestOperation(module);
+            List<double> seen = new List<double>();
+            Func<TestOperation, PrimaryOutcome>[] scripts =
+            {
+                o => { o.GetCalArrayForReadWrite("Cal")[0] = 9; o.WriteModifiedArrayToDut("Cal"); return o.Status = PrimaryOutcome.Pass; },
+                o => { o.GetCalArrayForReadWrite("Cal")[0] = 7; return o.Status = PrimaryOutcome.Pass; },
+                o => { o.GetCalArrayForReadWrite("Cal")[0] = 5; return o.Status = PrimaryOutcome.Fail; },
+            };
+
+            foreach (Func<TestOperation, PrimaryOutcome> script in scripts)
+            {
+                op.Assemble();
+                op.Run(new object[] { script });
+                op.Cleanup();
+                seen.Add(module.Cal[0]);
+            }
+
+            Assert.Equal(new List<double> { 9, 7, 7 }, seen);
+        }
     }
 
     public class PauseTests
@@ -233,6 +257,7 @@ namespace Tests
         {
             Harness module = new Harness("");
             long full = 0, aborted = 0;
+            List<bool> aborts = new List<bool>();
 
             module.Run(op =>
             {
@@ -240,15 +265,18 @@ namespace Tests
                 bool abort;
                 op.Sleep(50, out abort);
                 full = watch.ElapsedMilliseconds;
+                aborts.Add(abort);
                 module.Sequence.AbortRequested = true;
                 watch.Restart();
                 op.Sleep(10000, out abort);
                 aborted = watch.ElapsedMilliseconds;
+                aborts.Add(abort);
                 return op.Status;
             });
 
             Assert.InRange(full, 50, 5000);
             Assert.InRange(aborted, 0, 5000);
+            Assert.Equal(new[] { false, true }, aborts);
         }
 
         [Fact]
@@ -301,6 +329,11 @@ namespace Tests
             runInfo.CurrentFieldPath = "/Elsewhere/Y";
             Assert.Equal("/Results/Run/Y", runInfo.CurrentFieldPath);
             Assert.Equal("/Results/Run/Z", runInfo.Push("/Results/Run/Z", false));
+            runInfo = new RunInfoService(null);
+            runInfo.Push("A");
+            runInfo.Pop();
+            runInfo.RootFieldPath = "Run";
+            Assert.Equal("/Results/Run", runInfo.CurrentFieldPath);
         }
 
         [Fact]

@@ -34,7 +34,7 @@ namespace Tests
 
             dac.ApplySetting(5);
             Assert.Equal(5, dac.SettingValue);
-            Assert.Equal(250, dac.ReadSetting());
+            Assert.Equal(5, dac.ReadSetting());
             Assert.Equal(5, dac.SettingValue);
 
             dac.ApplyInvSetting(300);
@@ -54,9 +54,10 @@ namespace Tests
         [Fact]
         public void PolaritySettingSplitsSignAndClippedMagnitude()
         {
-            Dac_Setting_Polarity dac = new Dac_Setting_Polarity(mSource, "MAG", "POL", 0, -255, 255, 1);
+            Dac_Setting_Polarity dac = new Dac_Setting_Polarity(mSource, "MAG", "POL", 0, 0, 255, 1);
 
             dac.ApplySetting(-300);
+            Assert.Equal(-255, dac.SettingValue);
             Assert.Equal(-255, dac.ReadSetting());
             dac.ApplySetting(12.4);
             Assert.Equal(12, dac.ReadSetting());

@@ -237,7 +237,7 @@ namespace Agilent.CalTest.Common.BaseTypes
                             //Types which are IConvertible we don't need to do anything special for (type exists in .NET)
                             property.SetValue(algorithm, Convert.ChangeType(objectFlag.ToString(), property.PropertyType, CultureInfo.CurrentCulture), null);
                         }
-                        else if (objectFlag.GetType().IsAssignableFrom(property.PropertyType))
+                        else if (property.PropertyType.IsAssignableFrom(objectFlag.GetType()))
                         {
                             property.SetValue(algorithm, objectFlag, null);
                         }
@@ -364,9 +364,9 @@ namespace Agilent.CalTest.Common.BaseTypes
                 }
                 finally
                 {
-                    // The status update, publish, cleanup, listener removal and Clear share one
-                    // try, so a failure in any one of them skips the rest of that group but still
-                    // lets the footer, Dispose and OperationComplete run.
+                    // The status update, publish, cleanup and Clear share one try, so a failure in
+                    // any one of them skips the rest of that group but still lets the footer,
+                    // Dispose and OperationComplete run.
                     try
                     {
                         ((CalTest.IStatusService)GetService(typeof(CalTest.IStatusService))).UpdateCalTestStatus(algorithm, status);
@@ -379,9 +379,6 @@ namespace Agilent.CalTest.Common.BaseTypes
                         if (measurementAssembled && algorithm.State != eTM.TmComponentState.Created)
                             algorithm.Cleanup();
 
-                        // The listener is added on every Perform, so it has to be removed on every
-                        // path, or a trace listener would pile up for each operation that has run.
-                        Trace.Listeners.Remove(mLoggingListener);
                         algorithm.Clear();
                     }
                     catch (Exception e)
@@ -404,6 +401,12 @@ namespace Agilent.CalTest.Common.BaseTypes
                     "Exeption Details:", operationID);
 
                 LogException(ex, errm);
+            }
+            finally
+            {
+                // The listener is added on every Perform, so it has to be removed on every
+                // path, or a trace listener would pile up for each operation that has run.
+                Trace.Listeners.Remove(mLoggingListener);
             }
 
             return status;

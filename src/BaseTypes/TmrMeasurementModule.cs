@@ -316,9 +316,12 @@ namespace Agilent.CalTest.Common.BaseTypes
 
             ApplyCalArrays();
             
-            // Clears the sticky abort so that a later run of this module polls the pause service
-            // again.
+            // Clears the sticky abort and the array caches so that a later run of this module
+            // polls the pause service again and starts from the arrays as they are now.
             mHasAborted = false;
+            mOriginalCalArrays.Clear();
+            mModifiedCalArrays.Clear();
+            mAlreadyCommittedArrays.Clear();
             
             base.UserCleanup();
         }
@@ -787,9 +790,9 @@ namespace Agilent.CalTest.Common.BaseTypes
             try
             {
                 abort = false;
-                // This is a busy-wait that polls AbortRequested on every pass and returns early
-                // when an abort is seen.
-                while (currentTick < time_ms && !abort && !AbortRequested)
+                // This is a busy-wait that polls AbortRequested on every pass and returns early,
+                // with abort set, when an abort is seen.
+                while (currentTick < time_ms && !abort && !(abort = AbortRequested))
                 {
                     // Ticks are 100 ns, so dividing by 10000 gives elapsed milliseconds. A time_ms
                     // of 0 or less skips the loop.
@@ -799,8 +802,7 @@ namespace Agilent.CalTest.Common.BaseTypes
 
             catch
             {
-                // An exception sets abort to true. An abort seen through AbortRequested ends the
-                // loop but leaves abort false, so callers should also check AbortRequested.
+                // An exception sets abort to true, as an abort seen through AbortRequested does.
                 abort = true;
             }
         }

@@ -39,10 +39,9 @@ namespace Agilent.CalTest.Common.CommonTypes
 			retVal = mInstrument.ReadLatch(SettingName);
 			retVal = MiscUtils.clip(retVal, SettingLowerLimit, SettingUpperLimit);
 			retVal = MiscUtils.applyResolution(retVal, SettingResolution);
-			// The raw latch value is returned while SettingValue holds its inverse, so the two
-			// differ.
+			// The latch holds the inverted value, so its inverse is stored and returned.
 			SettingValue = Invert(retVal);
-			return retVal;
+			return SettingValue;
 		}
 		public override void ApplySetting(double setting) 
 		{	
@@ -139,7 +138,7 @@ namespace Agilent.CalTest.Common.CommonTypes
 			if (mInstrument.ReadLatch(SettingName) != settingValue)
 			{
 			}
-			SettingValue = settingValue;
+			SettingValue = settingPolarity == 1 ? -settingValue : settingValue;
 		}
 		public override double ReadSetting()
 		{
@@ -147,14 +146,14 @@ namespace Agilent.CalTest.Common.CommonTypes
 			double retPol = 0;
 			retVal = mInstrument.ReadLatch(SettingName);
 			retPol = mInstrument.ReadLatch(mPolaritySettingName);
+			// The magnitude is clipped before the sign is restored, as in ApplySetting, so the
+			// limits apply to the absolute value.
+			retVal = MiscUtils.clip(retVal, SettingLowerLimit, SettingUpperLimit);
+			retVal = MiscUtils.applyResolution(retVal, SettingResolution);
 			if (retPol == 1) // Negative voltage
 			{
 				retVal = retVal * -1;
 			}
-			// Clipping happens after the sign is restored, so a negative reading is clipped to the
-			// lower limit.
-			retVal = MiscUtils.clip(retVal, SettingLowerLimit, SettingUpperLimit);
-			retVal = MiscUtils.applyResolution(retVal, SettingResolution);
 			SettingValue = retVal;
 			return retVal;
 		}

@@ -32,6 +32,12 @@ namespace Agilent.CalTest.Common.CommonTypes
 
 		}
 
+		public IPowerSensor PowerMeter
+		{
+			get { return mInstrument; }
+			set { mInstrument = value; }
+		}
+
 		public bool ForceRangeChange
 		{
 			get { return mForceRangeChange; }
@@ -179,9 +185,9 @@ namespace Agilent.CalTest.Common.CommonTypes
 				} while (Math.Abs(hData - prevhData) > mSettlingTolerance_dB && iterationCount < 20);
 
 
-				// Reaching 20 passes means the readings never settled; the exception is logged
-				// below and then rethrown.
-				if (iterationCount >= 20)
+				// Reaching 20 passes without a settled or insignificant reading means the readings
+				// never settled; the exception is logged below and then rethrown.
+				if (iterationCount >= 20 && hData >= -30 && Math.Abs(hData - prevhData) > mSettlingTolerance_dB)
 				{
 					throw new Exception("Power Meter Unsettled in PowerMeterMeas.MakeMeas()");
 				}

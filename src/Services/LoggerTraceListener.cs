@@ -72,6 +72,7 @@ namespace Agilent.CalTest.Common.Services
                 catch
                 {
                     //presumably we don't have the config service here so this will get logged, which seems like the appropriate response...
+                    this.mLogger.WriteLog(String.Format("{0}\n", info.Text));
                 }
             }
         }

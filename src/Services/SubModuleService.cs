@@ -87,13 +87,16 @@ namespace Agilent.CalTest.Common.Services
         {
             base.Dispose(disposing);
 
-            // Drivers are disposed after the base class is disposed. This happens even when
-            // disposing is false.
-            foreach (object driver in mDriverDictionary.Values)
+            // Drivers are disposed after the base class is disposed, and only when disposing is
+            // true: a finalizer must not touch other managed objects.
+            if (disposing)
             {
-                if (driver is IDisposable)
+                foreach (object driver in mDriverDictionary.Values)
                 {
-                    ((IDisposable)driver).Dispose();
+                    if (driver is IDisposable)
+                    {
+                        ((IDisposable)driver).Dispose();
+                    }
                 }
             }
 
