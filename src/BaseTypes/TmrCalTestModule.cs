@@ -210,10 +210,7 @@ namespace Agilent.CalTest.Common.BaseTypes
             else if (mAlgorithms[operationID].State == eTM.TmComponentState.Disposed)
                 mAlgorithms[operationID] = (TmrMeasurementModule)base.GetCalTestAlgorithm(operationID);
 
-            // resources and algorithmDevices are filled here but not used by this method.
             TmrMeasurementModule algorithm = mAlgorithms[operationID];
-            List<Dev.Utility.ResourceDescriptor> resources = Dev.Utility.ResourceAnalyzer.GetResources(algorithm);
-            List<String> algorithmDevices = new List<string>();
 
             foreach (string flag in ConfigurationService.FlagNames)
             {

@@ -611,8 +611,7 @@ namespace Agilent.CalTest.Common.BaseTypes
         /// <returns></returns>
         protected virtual List<double> GetCalArrayForRead(string calArrayName)
         {
-            List<double> ret = GetCalArray(calArrayName);
-            return ret;
+            return GetCalArray(calArrayName);
         }
 
         /// <summary>
@@ -1479,9 +1478,7 @@ namespace Agilent.CalTest.Common.CommonTypes
         public override bool SetupMeas()
         {
             // Always returns false and does no setup.
-            bool ret = false;
-
-            return ret;
+            return false;
         }
 
         public override double MakeMeas()

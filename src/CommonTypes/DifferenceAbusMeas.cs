@@ -38,8 +38,7 @@ namespace Agilent.CalTest.Common.CommonTypes
 		/// </summary>
 		public override bool SetupMeas()
 		{
-			bool retVal = false;
-			return retVal;
+			return false;
 		}
 		public override double MakeMeas()
 		{

@@ -54,7 +54,7 @@ namespace Agilent.CalTest.Common.Services
                         {
                             // If the flag value is not a valid enum name, verbosity stays OFF, so
                             // only messages with a verbosity at or below OFF get through.
-                            verbosity = (LogVerbosityEnum)Enum.Parse(typeof(LogVerbosityEnum), this.mConfig.GetFlag("LogVerbosity"), true);
+                            verbosity = (LogVerbosityEnum)Enum.Parse(typeof(LogVerbosityEnum), logVerbosity, true);
                         }
                         catch
                         {

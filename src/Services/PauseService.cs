@@ -70,7 +70,6 @@ namespace Agilent.CalTest.Common.Services
                             DiagnosticFlagsEnum diagnosticFlag;
 
                             string caltestOperationName = caltestTmr.OperationName;
-                            int caltestOperationNumber = caltestTmr.OperationNumber;
 
                             // The prompt flags are cleared before any early return. This means
                             // every test condition is consumed once, even when no dialog is shown.
