@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 
 using Agilent.Apa.MfgTools.MfgUtils;
 using Agilent.Etms.MeasurementDrivers.Interfaces;
@@ -29,9 +28,7 @@ namespace Agilent.CalTest.Common.CommonTypes
 		private double Invert(double setting) 
 		{	
 			uint uintSetting = Convert.ToUInt32(setting);
-			uintSetting = Convert.ToUInt32((~uintSetting) &  Convert.ToUInt32(SettingUpperLimit));
-			double retSetting = Convert.ToDouble(uintSetting, CultureInfo.InvariantCulture);
-			return retSetting;
+			return ~uintSetting & Convert.ToUInt32(SettingUpperLimit);
 		}
 		public override double ReadSetting()
 		{

@@ -70,7 +70,7 @@ namespace Agilent.CalTest.Common.CommonTypes
 			settingMagnitude = mInstrument.ReadLatch(SettingName);
 			// The sign register is read as a whole number, and only a value of exactly 1 makes the
 			// result negative.
-			UInt16 signValue = Convert.ToUInt16(mInstrument.ReadLatch(mSignRegisterName.ToString()));
+			UInt16 signValue = Convert.ToUInt16(mInstrument.ReadLatch(mSignRegisterName));
 
 			// clips and applies resolution to the readback value.  Clipping can be removed by setting
 			// the settingLowerLimit and settingUpperLimit to min/max values.

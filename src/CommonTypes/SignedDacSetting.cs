@@ -63,7 +63,7 @@ namespace Agilent.CalTest.Common.CommonTypes
 			double regValue;
 			// A negative magnitude is stored as its two's complement in mNumOfBits bits. For
 			// example, with 20 bits, -3 becomes 2^20 - 3 = 1048573.
-			if(settingMagnitude < 0.0) regValue = Math.Pow(2.0, (double)mNumOfBits) - Math.Abs(settingMagnitude);
+			if(settingMagnitude < 0.0) regValue = Math.Pow(2.0, mNumOfBits) - Math.Abs(settingMagnitude);
 			else regValue = settingMagnitude;
 
 			// apply to instrument
