@@ -793,9 +793,9 @@ namespace Agilent.CalTest.Common.BaseTypes
                 // with abort set, when an abort is seen.
                 while (currentTick < time_ms && !abort && !(abort = AbortRequested))
                 {
-                    // Ticks are 100 ns, so dividing by 10000 gives elapsed milliseconds. A time_ms
-                    // of 0 or less skips the loop.
-                    currentTick = (System.DateTime.Now.Ticks - startTick) / 10000;
+                    // Elapsed ticks divided by the ticks per millisecond give elapsed milliseconds.
+                    // A time_ms of 0 or less skips the loop.
+                    currentTick = (System.DateTime.Now.Ticks - startTick) / TimeSpan.TicksPerMillisecond;
                 }
             }
 
